@@ -6,10 +6,6 @@ namespace SEE_PRISATRO_BL
 {
     public class ClsIntegracionLectura
     {
-        /// <summary>
-        /// Carga en lectura_archivo, una fila por linea, los archivos *.tipoArchivo de ruta_lectura que aun
-        /// no estan en la tabla.
-        /// </summary>
         public static void VerificarYLeer(string tipoArchivo)
         {
             string sRuta = System.Configuration.ConfigurationManager.AppSettings["ruta_lectura"];
@@ -28,7 +24,6 @@ namespace SEE_PRISATRO_BL
                         continue;
                     }
 
-                    //Una sola sentencia, y asi una transaccion, con las lineas numeradas desde 1
                     NpgsqlCommand insertar = new NpgsqlCommand("INSERT INTO lectura_archivo (tipo_archivo, archivo, linea, contenido) SELECT @tipo_archivo, @archivo, linea, contenido FROM unnest(@lineas) WITH ORDINALITY AS t (contenido, linea)", conexion);
                     insertar.Parameters.AddWithValue("tipo_archivo", tipoArchivo);
                     insertar.Parameters.AddWithValue("archivo", sArchivo);

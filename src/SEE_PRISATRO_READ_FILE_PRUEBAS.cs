@@ -16,6 +16,7 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS
         private string sProgramacion;
         private string sIntervalo;
         private string tipoArchivoLectura;
+        private string sTiempoAnterior;
 
         public SEE_PRISATRO_READ_FILE_PRUEBAS()
         {
@@ -61,24 +62,35 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS
 
                 foreach (string sHora in featuresProgramacion)
                 {
-                    if (sHora.Equals(sTiempoActual))
+                    //El timer de 1 s vuelve a dispararse dentro del minuto: solo lee su primer tick
+                    if (sHora.Equals(sTiempoActual) && !sTiempoActual.Equals(sTiempoAnterior))
                     {
-                        // Stopping during the work and sleeping 4 s lets the scheduled minute pass
-                        // with fewer repeat runs; the 1 s timer would otherwise fire again within
-                        // it.
                         DBTimer.Stop();
-                        ClsIntegracionLectura.VerificarYLeer(tipoArchivoLectura);
-                        System.Threading.Thread.Sleep(4000);
-                        DBTimer.Start();
+                        try
+                        {
+                            ClsIntegracionLectura.VerificarYLeer(tipoArchivoLectura);
+                        }
+                        finally
+                        {
+                            System.Threading.Thread.Sleep(4000);
+                            DBTimer.Start();
+                        }
                     }
                 }
+                sTiempoAnterior = sTiempoActual;
             }
             else
             {
                 DBTimer.Stop();
-                ClsIntegracionLectura.VerificarYLeer(tipoArchivoLectura);
-                System.Threading.Thread.Sleep(4000);
-                DBTimer.Start();
+                try
+                {
+                    ClsIntegracionLectura.VerificarYLeer(tipoArchivoLectura);
+                }
+                finally
+                {
+                    System.Threading.Thread.Sleep(4000);
+                    DBTimer.Start();
+                }
             }
         }
     }

@@ -30,7 +30,6 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS.Tests
             servicio = Process.Start("mono-service", "--no-daemon -l:" + sRuta + ".lock " + sServicio);
         }
 
-        //Espera hasta 60 s a que las lineas cargadas del archivo, unidas por ',', sean sEsperado
         private void Esperar(string sArchivo, string sEsperado)
         {
             NpgsqlCommand consulta = datos.CreateCommand("SELECT string_agg(contenido, ',' ORDER BY linea) FROM lectura_archivo WHERE archivo = @archivo");
@@ -48,6 +47,9 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS.Tests
         public void PorIntervaloCargaLosTxtUnaSolaVez()
         {
             Iniciar("", "1");
+            Directory.Delete(sRuta); //Las lecturas sin la carpeta fallan
+            Thread.Sleep(4000);
+            Directory.CreateDirectory(sRuta);
             File.WriteAllText(Path.Combine(sRuta, sId + ".csv"), "a;b\n");
             File.WriteAllText(Path.Combine(sRuta, sId + ".txt"), "uno\ndos\ntres\n");
             Esperar(".txt", "uno,dos,tres");
@@ -57,11 +59,15 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS.Tests
         }
 
         [Fact]
-        public void PorProgramacionCargaElTxtALaHora()
+        public void PorProgramacionCargaElTxtUnaVezALaHora()
         {
-            Iniciar(DateTime.Now.ToString("HH:mm") + ";" + DateTime.Now.AddMinutes(1).ToString("HH:mm"), "");
+            Thread.Sleep(DateTime.Now.Second > 35 ? 25000 : 0);
+            Iniciar(DateTime.Now.AddMinutes(2).ToString("HH:mm") + ";" + DateTime.Now.ToString("HH:mm"), "");
             File.WriteAllText(Path.Combine(sRuta, sId + ".txt"), "hora\n");
             Esperar(".txt", "hora");
+            File.WriteAllText(Path.Combine(sRuta, sId + "b.txt"), "b\n");
+            Thread.Sleep(6000);
+            Esperar("b.txt", null);
         }
 
         public void Dispose()

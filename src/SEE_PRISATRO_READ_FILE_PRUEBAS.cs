@@ -58,9 +58,9 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS
             {
                 // Times are split on ';' and compared exactly to "HH:mm", so "08:00" matches but
                 // "8:00" or " 08:00" never does.
-                string[] featuresProgramacion = sProgramacion.Split(Convert.ToChar(";"));
+                string[] sHorasProgramadas = sProgramacion.Split(Convert.ToChar(";"));
 
-                foreach (string sHora in featuresProgramacion)
+                foreach (string sHora in sHorasProgramadas)
                 {
                     //El timer de 1 s vuelve a dispararse dentro del minuto: solo lee su primer tick
                     if (sHora.Equals(sTiempoActual) && !sTiempoActual.Equals(sTiempoAnterior))

@@ -58,7 +58,7 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS
             {
                 // Times are split on ';' and compared exactly to "HH:mm", so "08:00" matches but
                 // "8:00" or " 08:00" never does.
-                string[] sHorasProgramadas = sProgramacion.Split(Convert.ToChar(";"));
+                string[] sHorasProgramadas = sProgramacion.Split(';');
 
                 foreach (string sHora in sHorasProgramadas)
                 {

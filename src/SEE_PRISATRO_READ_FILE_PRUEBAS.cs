@@ -44,7 +44,7 @@ namespace SEE_PRISATRO_READ_FILE_PRUEBAS
             }
 
             DBTimer.Enabled = true;
-            DBTimer.Elapsed += new System.Timers.ElapsedEventHandler(ProcesoLoadFiles);
+            DBTimer.Elapsed += ProcesoLoadFiles;
         }
 
         protected override void OnStop()
